@@ -880,7 +880,7 @@ namespace ExtractDatim {
 				for(int j = 0; j < sRSSZipInt.Length; j++)
 				{
 					string sTrtTmp = (string) sRSSZipInt.GetValue(j);
-					sTrtTmp = sTrtTmp.Substring(sTrtTmp.LastIndexOf("\\") + 1);
+					sTrtTmp = Path.GetFileName(sTrtTmp);
 					// The saved file name is expected to follow the pattern
 					// FEWRSSAN.FEMO.FEAN.DDMMYYYYHHMMSS.in.zip, so the date starts at index 17
 					// only when the three prefix parts together with their dots take 17
@@ -1052,8 +1052,8 @@ namespace ExtractDatim {
 		saveFileDialog1.Title = "Enregistrement du fichier candidat au tirage au sort : ";
 		if(DialogResult.OK == saveFileDialog1.ShowDialog())
 		{
-			DerRep = saveFileDialog1.FileName.Substring(0,saveFileDialog1.FileName.LastIndexOf("\\"));
-			string fileName = saveFileDialog1.FileName.Substring((saveFileDialog1.FileName.LastIndexOf("\\")+1),(saveFileDialog1.FileName.Length-(saveFileDialog1.FileName.LastIndexOf("\\")+1)));
+			DerRep = Path.GetDirectoryName(saveFileDialog1.FileName);
+			string fileName = Path.GetFileName(saveFileDialog1.FileName);
 	
 			pBar.PerformStep();
 			if(!isThePathCorrect(DerRep))
@@ -1140,8 +1140,8 @@ namespace ExtractDatim {
 		saveFileDialog1.Title = "Enregistrement du fichier destiné à l\'outil de gestion de contrôle : ";
 		if(DialogResult.OK == saveFileDialog1.ShowDialog())
 		{
-			DerRep = saveFileDialog1.FileName.Substring(0,saveFileDialog1.FileName.LastIndexOf("\\"));
-			string fileName = saveFileDialog1.FileName.Substring((saveFileDialog1.FileName.LastIndexOf("\\")+1),(saveFileDialog1.FileName.Length-(saveFileDialog1.FileName.LastIndexOf("\\")+1)));
+			DerRep = Path.GetDirectoryName(saveFileDialog1.FileName);
+			string fileName = Path.GetFileName(saveFileDialog1.FileName);
 	
 			if(!isThePathCorrect(DerRep))
 			{

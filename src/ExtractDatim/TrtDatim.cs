@@ -2406,7 +2406,7 @@ namespace ExtractDatim
 			{
 				zip_tmp = zip2_tmp;
 
-				string sNom = aFics[0].Substring(aFics[0].LastIndexOf("\\") + 1);
+				string sNom = Path.GetFileName(aFics[0]);
 				// The inner archive is accepted under its bare name or with the input prefix. The
 				// third level, however, is always opened by the bare name, so a prefixed
 				// second-level name only works when no third level exists.
@@ -2460,7 +2460,7 @@ namespace ExtractDatim
 			}
 			else if (aFics.Length == 1)
 			{
-				if (aFics[0].Substring(aFics[0].LastIndexOf("\\") + 1) != sPrefixeIn + "ium")
+				if (Path.GetFileName(aFics[0]) != sPrefixeIn + "ium")
 				{
 					ErrMess = "Le zip ne provient pas de " + sNomDll;
 					return false;

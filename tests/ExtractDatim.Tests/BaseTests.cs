@@ -107,6 +107,22 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
+		public void J11_IniFile_EcritureLectureSuppression()
+		{
+			Ini.IniFile oIni = new Ini.IniFile(Appli.Temp() + "\\ledda.ini");
+			oIni.IniWriteValue("Config", "Statut", "2");
+			oIni.IniWriteValue("Config", "SP", "1");
+			oIni.IniWriteValue("Config", "Statut", "1");
+			Assert.Equal("1", oIni.IniReadValue("Config", "Statut"));
+			Assert.Equal("1", oIni.IniReadValue("Config", "SP"));
+			oIni.IniWriteValue("Config", "SP", null);
+			Assert.Equal("", oIni.IniReadValue("Config", "SP"));
+			Assert.Equal("1", oIni.IniReadValue("Config", "Statut"));
+			oIni.IniWriteValue("Config", null, null);
+			Assert.Equal("", oIni.IniReadValue("Config", "Statut"));
+		}
+
+		[Fact]
 		public void J12_CalculDateFin_TrimestreEtErreur()
 		{
 			Fonctions oFct = new Fonctions();
