@@ -42,7 +42,7 @@ namespace ExtractDatim.Tests
 
 		public static void Ecrire(string sFic, string sTexte)
 		{
-			File.WriteAllText(sFic, sTexte, Encoding.Default);
+			File.WriteAllText(sFic, sTexte, new UTF8Encoding(false));
 		}
 
 		public static void Zipper(string sZip, params string[] aFics)
