@@ -11,14 +11,13 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-	public enum OleDbType { SmallInt = 2, Integer = 3, Double = 5, VarChar = 200, LongVarChar = 201 }
+	public enum OleDbType { SmallInt = 2, Double = 5, VarChar = 200, LongVarChar = 201 }
 
 	public sealed class OleDbConnection : DbConnection
 	{
 		private string sConnStr;
 		internal SqliteConnection oSqlite;
 
-		public OleDbConnection() { }
 		public OleDbConnection(string connectionString) { sConnStr = connectionString; }
 
 		public override string ConnectionString { get { return sConnStr; } set { sConnStr = value; } }
@@ -118,7 +117,6 @@ namespace System.Data.OleDb
 		private readonly OleDbParameterCollection oParams = new OleDbParameterCollection();
 
 		public OleDbCommand() { }
-		public OleDbCommand(string cmdText) { CommandText = cmdText; }
 		public OleDbCommand(string cmdText, OleDbConnection connection) { CommandText = cmdText; Connection = connection; }
 
 		public override string CommandText { get; set; }
@@ -183,15 +181,9 @@ namespace System.Data.OleDb
 
 	public sealed class OleDbDataAdapter : DbDataAdapter
 	{
-		public OleDbDataAdapter() { }
-		public OleDbDataAdapter(OleDbCommand selectCommand) { SelectCommand = selectCommand; }
 		public OleDbDataAdapter(string selectCommandText, string selectConnectionString)
 		{
 			SelectCommand = new OleDbCommand(selectCommandText, new OleDbConnection(selectConnectionString));
-		}
-		public OleDbDataAdapter(string selectCommandText, OleDbConnection selectConnection)
-		{
-			SelectCommand = new OleDbCommand(selectCommandText, selectConnection);
 		}
 	}
 }
