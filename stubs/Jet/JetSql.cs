@@ -53,18 +53,19 @@ namespace System.Data.OleDb
 		private static readonly Regex rxTrim = new Regex(@"\bTRIM\$\s*\(", RegexOptions.IgnoreCase);
 		private static readonly Regex rxTexte = new Regex(@"\[Text;DATABASE=([^\]]*)\]\.\[([^\]]*)\]", RegexOptions.IgnoreCase);
 
-		internal static string Traduire(string sSql, SqliteConnection oCnx)
+		// Les tables temporaires des sources texte chargées sont ajoutées à lTextes
+		internal static string Traduire(string sSql, SqliteConnection oCnx, List<string> lTextes)
 		{
 			string s = rxDelete.Replace(sSql, "DELETE FROM");
 			s = rxIgnoreNull.Replace(s, "");
 			s = rxTrim.Replace(s, "TRIM(");
 			s = rxDerivee.Replace(s, "($1)");
 			s = rxInto.Replace(s, "CREATE TABLE $2 AS SELECT $1 $3");
-			return rxTexte.Replace(s, m => ChargerTexte(m.Groups[1].Value, m.Groups[2].Value, oCnx));
+			return rxTexte.Replace(s, m => ChargerTexte(m.Groups[1].Value, m.Groups[2].Value, oCnx, lTextes));
 		}
 
 		// Charge le fichier texte dans une table temporaire de la connexion et rend son nom
-		private static string ChargerTexte(string sDossier, string sNom, SqliteConnection oCnx)
+		private static string ChargerTexte(string sDossier, string sNom, SqliteConnection oCnx, List<string> lTextes)
 		{
 			sDossier = sDossier.Replace('\\', '/').TrimEnd('/');
 			int iDiese = sNom.LastIndexOf('#');
@@ -108,6 +109,7 @@ namespace System.Data.OleDb
 				iDebut = 1;
 			}
 			string sTable = "txt_" + Guid.NewGuid().ToString("N");
+			lTextes.Add(sTable);
 			List<string> lDecl = new List<string>();
 			List<string> lParams = new List<string>();
 			for (int i = 0; i < lCols.Count; i++)
@@ -167,16 +169,11 @@ namespace System.Data.OleDb
 			return lVal;
 		}
 
-		internal static void LibererTextes(SqliteConnection oCnx)
+		internal static void LibererTextes(SqliteConnection oCnx, List<string> lTextes)
 		{
-			List<string> lTables = new List<string>();
 			using (SqliteCommand oCmd = oCnx.CreateCommand())
 			{
-				oCmd.CommandText = "SELECT name FROM sqlite_temp_master WHERE type='table' AND name LIKE 'txt!_%' ESCAPE '!'";
-				using (SqliteDataReader r = oCmd.ExecuteReader())
-					while (r.Read())
-						lTables.Add(r.GetString(0));
-				foreach (string sTable in lTables)
+				foreach (string sTable in lTextes)
 				{
 					oCmd.CommandText = "DROP TABLE temp." + sTable;
 					oCmd.ExecuteNonQuery();

@@ -142,9 +142,10 @@ namespace System.Data.OleDb
 				Connection.Open();
 			try
 			{
+				List<string> lTextes = new List<string>();
 				using (SqliteCommand oCmd = Connection.oSqlite.CreateCommand())
 				{
-					oCmd.CommandText = JetSql.Traduire(CommandText, Connection.oSqlite);
+					oCmd.CommandText = JetSql.Traduire(CommandText, Connection.oSqlite, lTextes);
 					foreach (OleDbParameter p in oParams)
 						oCmd.Parameters.Add(new SqliteParameter(p.ParameterName, p.Value ?? DBNull.Value));
 					try
@@ -153,7 +154,7 @@ namespace System.Data.OleDb
 					}
 					finally
 					{
-						JetSql.LibererTextes(Connection.oSqlite);
+						JetSql.LibererTextes(Connection.oSqlite, lTextes);
 					}
 				}
 			}

@@ -6,14 +6,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-
-static void chemin(char *sDest, const char *sSrc, size_t n)
-{
-	size_t i;
-	for (i = 0; sSrc[i] && i + 1 < n; i++)
-		sDest[i] = sSrc[i] == '\\' ? '/' : sSrc[i];
-	sDest[i] = 0;
-}
+#include "chemin.h"
 
 static void empreinte(const char *sSig, char *sHex)
 {

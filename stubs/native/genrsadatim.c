@@ -12,22 +12,15 @@
 #include <stdlib.h>
 #include <string.h>
 #include <ctype.h>
+#include "chemin.h"
 
 #define MAX_LIG 8192
 #define MAX_RUM 64
 
-static void chemin(char *sDest, const char *sSrc)
-{
-	size_t i;
-	for (i = 0; sSrc[i] && i + 1 < 4096; i++)
-		sDest[i] = sSrc[i] == '\\' ? '/' : sSrc[i];
-	sDest[i] = 0;
-}
-
 static FILE *ouvrir(const char *sFic, const char *sMode)
 {
 	char s[4096];
-	chemin(s, sFic);
+	chemin(s, sFic, sizeof s);
 	return fopen(s, sMode);
 }
 

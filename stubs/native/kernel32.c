@@ -5,16 +5,9 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include "chemin.h"
 
 #define MAX_LIG 4096
-
-static void chemin(char *sDest, const char *sSrc)
-{
-	size_t i;
-	for (i = 0; sSrc[i] && i + 1 < MAX_LIG; i++)
-		sDest[i] = sSrc[i] == '\\' ? '/' : sSrc[i];
-	sDest[i] = 0;
-}
 
 static char *nettoie(char *s)
 {
@@ -43,7 +36,7 @@ int GetPrivateProfileString(const char *sSection, const char *sCle, const char *
 	const char *sVal = sDefaut ? sDefaut : "";
 	int bDans = 0;
 	FILE *f;
-	chemin(sFic, sFichier);
+	chemin(sFic, sFichier, sizeof sFic);
 	f = fopen(sFic, "r");
 	if (f)
 	{
@@ -88,7 +81,7 @@ long WritePrivateProfileString(const char *sSection, const char *sCle, const cha
 	size_t lTout = 0;
 	int bDans = 0, bSection = 0, bFait = 0;
 	FILE *f;
-	chemin(sFic, sFichier);
+	chemin(sFic, sFichier, sizeof sFic);
 	f = fopen(sFic, "r");
 	if (f)
 	{
