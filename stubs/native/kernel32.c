@@ -20,14 +20,31 @@ static char *nettoie(char *s)
 	return s;
 }
 
-/* Section d'une ligne "[nom]" (0 si la ligne n'en est pas une) */
-static int est_section(char *sLig, const char *sSection)
+/* Section d'une ligne "[nom]" : 1 la section cherchée, -1 une autre, 0 pas une section */
+static int est_section(const char *sLigne, const char *sSection)
 {
-	char *s = nettoie(sLig), *e;
+	char sLig[MAX_LIG], *s, *e;
+	strcpy(sLig, sLigne);
+	s = nettoie(sLig);
 	if (*s != '[' || !(e = strchr(s, ']')))
 		return 0;
 	*e = 0;
 	return strcasecmp(s + 1, sSection) == 0 ? 1 : -1;
+}
+
+/* 1 si la ligne est "cle=valeur" pour la clé cherchée ; la valeur nettoyée va dans sVal */
+static int est_cle(const char *sLigne, const char *sCle, char *sVal)
+{
+	char sLig[MAX_LIG], *pEgal;
+	strcpy(sLig, sLigne);
+	pEgal = strchr(sLig, '=');
+	if (!pEgal)
+		return 0;
+	*pEgal = 0;
+	if (strcasecmp(nettoie(sLig), sCle) != 0)
+		return 0;
+	strcpy(sVal, nettoie(pEgal + 1));
+	return 1;
 }
 
 int GetPrivateProfileString(const char *sSection, const char *sCle, const char *sDefaut, char *sRetour, int iTaille, const char *sFichier)
@@ -42,27 +59,13 @@ int GetPrivateProfileString(const char *sSection, const char *sCle, const char *
 	{
 		while (fgets(sLig, sizeof sLig, f))
 		{
-			int iSec;
-			strcpy(sCopie, sLig);
-			iSec = est_section(sCopie, sSection);
+			int iSec = est_section(sLig, sSection);
 			if (iSec != 0)
-			{
 				bDans = iSec > 0;
-				continue;
-			}
-			if (bDans && sCle)
+			else if (bDans && sCle && est_cle(sLig, sCle, sCopie))
 			{
-				char *pEgal = strchr(sLig, '=');
-				if (pEgal)
-				{
-					*pEgal = 0;
-					if (strcasecmp(nettoie(sLig), sCle) == 0)
-					{
-						strcpy(sCopie, nettoie(pEgal + 1));
-						sVal = sCopie;
-						break;
-					}
-				}
+				sVal = sCopie;
+				break;
 			}
 		}
 		fclose(f);
@@ -87,20 +90,21 @@ long WritePrivateProfileString(const char *sSection, const char *sCle, const cha
 	{
 		fseek(f, 0, SEEK_END);
 		lTout = (size_t)ftell(f);
-		fclose(f);
+		rewind(f);
 	}
 	sTout = malloc(lTout + 3 * MAX_LIG);
 	if (!sTout)
+	{
+		if (f)
+			fclose(f);
 		return 0;
+	}
 	sTout[0] = 0;
-	f = fopen(sFic, "r");
 	if (f)
 	{
 		while (fgets(sLig, sizeof sLig, f))
 		{
-			int iSec;
-			strcpy(sCopie, sLig);
-			iSec = est_section(sCopie, sSection);
+			int iSec = est_section(sLig, sSection);
 			if (iSec != 0)
 			{
 				/* fin de la section : la clé nouvelle s'y ajoute */
@@ -116,21 +120,14 @@ long WritePrivateProfileString(const char *sSection, const char *sCle, const cha
 			}
 			else if (bDans)
 			{
-				char *pEgal;
 				if (!sCle)
 					continue;
-				strcpy(sCopie, sLig);
-				pEgal = strchr(sCopie, '=');
-				if (pEgal)
+				if (est_cle(sLig, sCle, sCopie))
 				{
-					*pEgal = 0;
-					if (strcasecmp(nettoie(sCopie), sCle) == 0)
-					{
-						if (sValeur && !bFait)
-							sprintf(sTout + strlen(sTout), "%s=%s\n", sCle, sValeur);
-						bFait = 1;
-						continue;
-					}
+					if (sValeur && !bFait)
+						sprintf(sTout + strlen(sTout), "%s=%s\n", sCle, sValeur);
+					bFait = 1;
+					continue;
 				}
 			}
 			strcat(sTout, sLig);
