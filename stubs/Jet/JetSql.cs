@@ -1,5 +1,5 @@
 // Remplaçant (stand-in) du moteur Jet : traduit vers SQLite le SQL Jet qu'envoie le programme
-// (DELETE *, SELECT ... INTO, [SELECT ...]. AS, WITH IGNORE NULL, TRIM$, LEFT, CLng, Cstr, FIRST)
+// (DELETE *, SELECT ... INTO, [SELECT ...]. AS, WITH IGNORE NULL, TRIM$, LEFT (appelée JETLEFT), CLng, Cstr, FIRST)
 // et lit les sources du pilote texte [Text;DATABASE=dossier].[nom#ext] selon le schema.ini du dossier.
 using System;
 using System.Collections.Generic;
@@ -51,6 +51,8 @@ namespace System.Data.OleDb
 		private static readonly Regex rxDerivee = new Regex(@"\[\s*(SELECT\b.*?)\]\.", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		private static readonly Regex rxIgnoreNull = new Regex(@"\bWITH\s+IGNORE\s+NULL\b", RegexOptions.IgnoreCase);
 		private static readonly Regex rxTrim = new Regex(@"\bTRIM\$\s*\(", RegexOptions.IgnoreCase);
+		// SQLite lit LEFT comme le mot clé de LEFT JOIN : l'appel de fonction est renommé
+		private static readonly Regex rxLeft = new Regex(@"\bLEFT\s*\(", RegexOptions.IgnoreCase);
 		private static readonly Regex rxTexte = new Regex(@"\[Text;DATABASE=([^\]]*)\]\.\[([^\]]*)\]", RegexOptions.IgnoreCase);
 
 		// Les tables temporaires des sources texte chargées sont ajoutées à lTextes
@@ -59,6 +61,7 @@ namespace System.Data.OleDb
 			string s = rxDelete.Replace(sSql, "DELETE FROM");
 			s = rxIgnoreNull.Replace(s, "");
 			s = rxTrim.Replace(s, "TRIM(");
+			s = rxLeft.Replace(s, "JETLEFT(");
 			s = rxDerivee.Replace(s, "($1)");
 			s = rxInto.Replace(s, "CREATE TABLE $2 AS SELECT $1 $3");
 			return rxTexte.Replace(s, m => ChargerTexte(m.Groups[1].Value, m.Groups[2].Value, oCnx, lTextes));
@@ -215,7 +218,7 @@ namespace System.Data.OleDb
 			return dt;
 		}
 
-		[SqliteFunction(Name = "LEFT", Arguments = 2, FuncType = FunctionType.Scalar)]
+		[SqliteFunction(Name = "JETLEFT", Arguments = 2, FuncType = FunctionType.Scalar)]
 		private class FctLeft : SqliteFunction
 		{
 			public override object Invoke(object[] args)

@@ -47,7 +47,7 @@ namespace ExtractDatim.Tests
 		public static string Feuille(string sFiness, int iAnnee, int iPeriode, string sRegles = "oACBD.doREQ_ACT(\"INSERT INTO RES_RSA_ELUS (NOBS) SELECT DISTINCT NOBS FROM T_DAS WHERE DAS='E119'\");")
 		{
 			string[][] aActiv = {
-				new[] { "1", "99", "1", "Un RSA", "SELECT NOBS FROM T_RSA WHERE DP='I10' ORDER BY NOBS" },
+				new[] { "1", "99", "1", "Un RSA", "SELECT NOBS FROM T_RSA WHERE LEFT(DP,1)='I' ORDER BY NOBS" },
 				new[] { "2", "1", "2", "Test DATIM", sRegles },
 				new[] { "3", "2", "3", "Requête libre", "SELECT DISTINCT NOBS FROM T_ACT WHERE CODACT='DEQP003'" },
 				new[] { "4", "98", "4", "Un RSS", "1003" } };
