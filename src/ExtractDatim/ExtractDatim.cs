@@ -1052,7 +1052,7 @@ namespace ExtractDatim {
 		saveFileDialog1.Title = "Enregistrement du fichier candidat au tirage au sort : ";
 		if(DialogResult.OK == saveFileDialog1.ShowDialog())
 		{
-			DerRep = Path.GetDirectoryName(saveFileDialog1.FileName);
+			DerRep = Path.GetDirectoryName(Path.GetFullPath(saveFileDialog1.FileName));
 			string fileName = Path.GetFileName(saveFileDialog1.FileName);
 	
 			pBar.PerformStep();
@@ -1140,7 +1140,7 @@ namespace ExtractDatim {
 		saveFileDialog1.Title = "Enregistrement du fichier destiné à l\'outil de gestion de contrôle : ";
 		if(DialogResult.OK == saveFileDialog1.ShowDialog())
 		{
-			DerRep = Path.GetDirectoryName(saveFileDialog1.FileName);
+			DerRep = Path.GetDirectoryName(Path.GetFullPath(saveFileDialog1.FileName));
 			string fileName = Path.GetFileName(saveFileDialog1.FileName);
 	
 			if(!isThePathCorrect(DerRep))
