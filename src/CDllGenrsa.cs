@@ -45,7 +45,7 @@ public class CDllGenrsa
                 return -1;
             }
         }
-        catch (NullReferenceException)
+        catch (DllNotFoundException)
         {
             ErrMess = "Le module d'anonymisation est introuvable.";
             return -1;
@@ -73,7 +73,7 @@ public class CDllGenrsa
         {
             return genrsa79(sFicEnt, sFicSor, sRepTab, sFicTrans, sPathLog, sPathDiff);
         }
-        catch (NullReferenceException)
+        catch (DllNotFoundException)
         {
             ErrMess = "Le module d'anonymisation est introuvable";
             return -1;
@@ -107,9 +107,10 @@ public class CDllGenrsa
             {
                 return genrsap1(sFicEnt, sFicSor, sRepTab, sFicTrans, sPathLog,sPathErr,sPathRes, sPathDiff, iSoinsP);
             }
+            ErrMess = "Aucune dll présente ne permet l'anonymisation de votre fichier de RSS.";
             return -1;
         }
-        catch (NullReferenceException)
+        catch (DllNotFoundException)
         {
             ErrMess = "Le module d'anonymisation est introuvable";
             return -1;

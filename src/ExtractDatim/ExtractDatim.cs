@@ -62,6 +62,8 @@ namespace ExtractDatim {
 		private System.Windows.Forms.Button btnListNumRSS;
 		private System.Windows.Forms.Label label3;
 		private System.ComponentModel.IContainer components;
+		//info-bulle des chemins affichés, créée au premier survol
+		private ToolTip ToolTipTrail;
 
 
 		public ExtractDatim() {
@@ -765,7 +767,13 @@ namespace ExtractDatim {
 				//action : récupérer le répertoire généré à l'installation :
 				string paramWGENRSA ;
 				string[] result;
-				result=oTrt.LoadConfig().Split(';'); //récupération dans un tableau qui contient la valeur1=path2=adresse,valeur3=nom du fichier txt parametre dll, valeur4=password dll 
+				string sConfig = oTrt.LoadConfig();
+				if(sConfig == null)
+				{
+					AffErr(oTrt.ErrMess,"Importation du fichier RSS annulée");
+					return;
+				}
+				result=sConfig.Split(';'); //récupération dans un tableau qui contient la valeur1=path2=adresse,valeur3=nom du fichier txt parametre dll, valeur4=password dll 
 			
 				//récupération du path correspondant au statut sélectionné
 				paramWGENRSA = "";
@@ -1275,13 +1283,15 @@ namespace ExtractDatim {
 
 		private void lblFicDatim_MouseHover(object sender, System.EventArgs e)
 		{
-			ToolTip ToolTipTrail =  new ToolTip();
+			if (ToolTipTrail == null)
+				ToolTipTrail = new ToolTip(components);
 			ToolTipTrail.SetToolTip(lblFicDatim,lblFicDatim.Text);
 		}
 
 		private void lblFicCtlTAS_MouseHover(object sender, System.EventArgs e)
 		{
-			ToolTip ToolTipTrail = new ToolTip();
+			if (ToolTipTrail == null)
+				ToolTipTrail = new ToolTip(components);
 			ToolTipTrail.SetToolTip(lblFicCtlTAS, lblFicCtlTAS.Text);
 		}
 
@@ -1369,7 +1379,13 @@ namespace ExtractDatim {
 			//récupération du chemin d'accès analyse
 					string FicIntPath;
 					string[] result;
-					result=oTrt.LoadConfig().Split(';'); //récupération dans un tableau qui contient la valeur1=path2=adresse,valeur3=nom du fichier txt parametre dll, valeur4=password dll 
+					string sConfig = oTrt.LoadConfig();
+					if(sConfig == null)
+					{
+						AffErr(oTrt.ErrMess,"Traitement annulé");
+						return;
+					}
+					result=sConfig.Split(';'); //récupération dans un tableau qui contient la valeur1=path2=adresse,valeur3=nom du fichier txt parametre dll, valeur4=password dll 
 
 					FicIntPath = "";
 					string BD_PATH = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];

@@ -259,30 +259,37 @@ namespace ExtractDatim
                         sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabOQNT4"];
                         sA = 1;
                         break;
+                    default:
+                        sFicTab = sPathApplication + ConfigurationSettings.AppSettings["RepTab"];
+                        break;
                 }
 
                 ll_retour = oCall.lance_DllAgraf(sA, sFicPathEnt, sFicPathSor, sFicTab, sFileTrans, sFicLog, sFicErr, sFicRes, sFicDiff, iSoinsP);
                 //traitement particulier des rss sauvegardés pour les séjours mal classés en attente d'administratif (les 'noms' sont en rsa au lieu de rums)
-                if (!StockFicInTmp(sFicPathSor, sFicTmp, false))
+                // A DLL error that left no output file is reported by the return code below.
+                if (ll_retour == 0 || File.Exists(sFicPathSor))
                 {
-                    ErrMess = ErrMess;
-                    return false;
+                    if (!StockFicInTmp(sFicPathSor, sFicTmp, false))
+                    {
+                        ErrMess = ErrMess;
+                        return false;
+                    }
+                    // This reads the copy made just above, because the output file itself is rewritten
+                    // in place.
+                    FileStream fsIn = new FileStream(sFicTmp, FileMode.Open);
+                    StreamReader srIn = new StreamReader(fsIn, Encoding.Default);
+                    string sLigneIn = srIn.ReadLine();
+                    // A first line of exactly 57 characters is taken as a header and dropped: the
+                    // output is rewritten from the temporary copy with everything after that first
+                    // line. Any other length, or an empty output, leaves the output unchanged.
+                    if (sLigneIn != null && sLigneIn.Length == 57)
+                    {
+                        StreamWriter objWriter = new StreamWriter(sFicPathSor, false, Encoding.Default);
+                        objWriter.Write(srIn.ReadToEnd());
+                        objWriter.Close();
+                    }
+                    srIn.Close();
                 }
-                // This reads the copy made just above, because the output file itself is rewritten
-                // in place.
-                FileStream fsIn = new FileStream(sFicTmp, FileMode.Open);
-                StreamReader srIn = new StreamReader(fsIn, Encoding.Default);
-                string sLigneIn = srIn.ReadLine();
-                // A first line of exactly 57 characters is taken as a header and dropped: the
-                // output is rewritten from the temporary copy with everything after that first
-                // line. Any other length leaves the output unchanged.
-                if (sLigneIn.Length == 57)
-                {
-                    StreamWriter objWriter = new StreamWriter(sFicPathSor, false, Encoding.Default);
-                    objWriter.Write(srIn.ReadToEnd());
-                    objWriter.Close();
-                }
-                srIn.Close();
             }
             else
             {
@@ -953,6 +960,8 @@ namespace ExtractDatim
             string[] sListFic = { sPathApplication + ConfigurationSettings.AppSettings["wksFicRSS"], sPathApplication + ConfigurationSettings.AppSettings["FicUM"] };
 
             string sStatut = RecupStatut().ToString();
+            if (sStatut == "-1")
+                return false;
             string sKey = "<ZIP_KEY>";
             //fichier de sortie
             string sNomFicOut = sPathApplication + ConfigurationSettings.AppSettings["RSSCand"];
@@ -991,6 +1000,7 @@ namespace ExtractDatim
             if (dtable == null)
             {
                 ErrMess = "Aucune table n'a été trouvée";
+                fs.Close();
                 return false;
             }
             if (fs == null)
@@ -1125,6 +1135,7 @@ namespace ExtractDatim
             if (nblig == 0)
             {
                 ErrMess = "Fichier vide";
+                fs.Close();
                 return false;
             }
 
@@ -1170,6 +1181,8 @@ namespace ExtractDatim
             string sFicUmOut = sPathApplication + ConfigurationSettings.AppSettings["FicUM"];
             
             string sStatut = RecupStatut().ToString();
+            if (sStatut == "-1")
+                return false;
             string sCtlVersion = "0";
             //Liste des fichiers de traitement pour la signature de fichier
             string[] sListFic = { SFicEnt, sFicUmOut };
@@ -1405,7 +1418,9 @@ namespace ExtractDatim
 
             FileStream objFileIn = new FileStream(sNomFic, FileMode.Open);
             StreamReader objReader = new StreamReader(objFileIn, Encoding.Default);
-            return objReader.ReadToEnd();
+            string sTexte = objReader.ReadToEnd();
+            objReader.Close();
+            return sTexte;
         }
 
         //Retourne un tableau des paramètres principaux de l'extraction
@@ -1795,6 +1810,7 @@ namespace ExtractDatim
                             else
                             {
                                 ErrMess = "Version de Format incorrect. Fichier non exporté : " + sLig;
+                                objReader.Close();
                                 return false;
                             }
                             // Each matching input line is written as the table row (without column
@@ -2213,11 +2229,13 @@ namespace ExtractDatim
 
 			//On charge d'abord la configuration de la base de données
 			string sConfig = LoadConfig();
+			// LoadConfig returns null on failure and leaves its message in ErrMess. The
+			// empty-status fallback only covers a status column that is present but blank.
+			if (sConfig == null)
+				return -1;
 
 			string[] tabConfig;
 			char[] csSep = { ';' };
-			// LoadConfig returns null on failure, and Split then throws here. The empty-status
-			// fallback only covers a status column that is present but blank.
 			tabConfig = sConfig.Split(csSep);
 
 			if (tabConfig[3].Trim()!="")
@@ -2241,6 +2259,8 @@ namespace ExtractDatim
 
 			//On charge d'abord la configuration de la base de données
 			String sConfig = LoadConfig();
+			if (sConfig == null)
+				return -1;
 
 			String[] tabConfig;
 			char[] csSep = { ';' };
@@ -2407,9 +2427,8 @@ namespace ExtractDatim
 				zip_tmp = zip2_tmp;
 
 				string sNom = Path.GetFileName(aFics[0]);
-				// The inner archive is accepted under its bare name or with the input prefix. The
-				// third level, however, is always opened by the bare name, so a prefixed
-				// second-level name only works when no third level exists.
+				// The inner archive is accepted under its bare name or with the input prefix; the
+				// third level is opened under the name it was found with.
 				if (sNom != sNomZip && sNom != sPrefixeIn + sNomZip)
 				{
 					ErrMess = "Le zip ne provient pas de " + sNomDll;
@@ -2428,7 +2447,7 @@ namespace ExtractDatim
 				if (aFics.Length == 1)
 				{
 					zip_tmp = zip3_tmp;
-					if (!objZip.UnZipToFolder(zip2_tmp + "\\" + sNomZip, zip3_tmp))
+					if (!objZip.UnZipToFolder(aFics[0], zip3_tmp))
 					{
 						ErrMess = "Zip inexploitable : mauvais format";
 						return false;

@@ -79,6 +79,7 @@ namespace Gestion
         }
         catch (System.IO.DirectoryNotFoundException)
         {
+            return false;
         }
         catch (System.Security.SecurityException)
         {
@@ -304,11 +305,10 @@ namespace Gestion
       if ((an == "")||(an==null))
         return null;
 
-      // The pattern is not anchored, so any string containing 20 followed by two digits passes,
-      // for example "x2014y". The untrimmed value is used in the result.
-      Regex regex_an = new Regex("20[0-9]{2}");
+      // The whole value must be 20 followed by two digits, since it is used as is in the result.
+      Regex regex_an = new Regex("^20[0-9]{2}$");
 
-      if (!regex_an.IsMatch(an.Trim()))
+      if (!regex_an.IsMatch(an))
       {
         this.ErrMess = "Format incorrect";
         return null;
@@ -336,8 +336,8 @@ namespace Gestion
       if ((an == "")||(an==null))
         return null;
 
-      Regex regex_an = new Regex("20[0-9]{2}");
-      if (!regex_an.IsMatch(an.Trim()))
+      Regex regex_an = new Regex("^20[0-9]{2}$");
+      if (!regex_an.IsMatch(an))
       {
         this.ErrMess = "Format incorrect";
         return null;

@@ -33,6 +33,10 @@ namespace ExtractDatim.Tests
 			TrtDatim oTrt = new TrtDatim();
 			Assert.False(oTrt.RechExportOK());
 			Assert.Equal("La table de configuration de la base de données est corrompue", oTrt.ErrMess);
+			Assert.False(oTrt.Export_RSS_Candidat(null, "SecRssCand.zip"));
+			Assert.Equal("La table de configuration de la base de données est corrompue", oTrt.ErrMess);
+			Assert.False(oTrt.Export_Fic_Ctl(null, "", "SecRssCtl.zip", 9, ""));
+			Assert.Equal("La table de configuration de la base de données est corrompue", oTrt.ErrMess);
 		}
 
 		[Fact]

@@ -81,14 +81,20 @@ namespace ExtractDatim.Tests
 			return sRepGrp + "\\sauvegarde\\" + aConf[0] + "." + aConf[1] + "." + aConf[2] + "." + HORODATE + ".in.zip";
 		}
 
-		// J3 jusqu'à VerifCoher (conversion, transcodage, RSA chargés, contrôle FINESS/année)
-		public bool Verifier()
+		// J3 : RSS groupés extraits du traitement choisi, SP et traitement recopiés
+		public void Preparer()
 		{
 			string sTrt = ImporterFeuille();
 			Assert.True(Frm.CopieSP());
 			RSS_def = Trt.RecupRSSGroupe(sTrt, Statut);
 			Assert.NotNull(RSS_def);
 			Assert.True(Frm.CopieTrt(sTrt));
+		}
+
+		// J3 jusqu'à VerifCoher (conversion, transcodage, RSA chargés, contrôle FINESS/année)
+		public bool Verifier()
+		{
+			Preparer();
 			return Trt.VerifCoher(RSS_def, Xml, Statut, Trt.RecupSP());
 		}
 

@@ -40,6 +40,20 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
+		public void J3_Statut2_AnneeSansTable_SortieVide()
+		{
+			ChaineA c = new ChaineA(2);
+			c.Preparer();
+			string sSor = Appli.Dossier + "/wks/rsawks.txt";
+			Assert.False(c.Trt.TransfRSSVersRSA(c.RSS_def, sSor, true, 2, 1, "1", "2006"));
+			Assert.Equal("Aucune dll présente ne permet l'anonymisation de votre fichier de RSS.", c.Trt.ErrMess);
+			// RSS sans séjour : le convertisseur écrit une sortie vide
+			Appli.Ecrire(c.Rep + "/vide.txt", "EN-TETE RSS GROUPES\n");
+			Assert.True(c.Trt.TransfRSSVersRSA(c.Rep + "/vide.txt", sSor, true, 2, 1, "1", "2005"), c.Trt.ErrMess);
+			Assert.Equal(0, new FileInfo(sSor).Length);
+		}
+
+		[Fact]
 		public void J3_FinessDiscordant_Refuse()
 		{
 			ChaineA c = new ChaineA(1, "750000002");
