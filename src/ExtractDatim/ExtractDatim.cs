@@ -749,15 +749,15 @@ namespace ExtractDatim {
 					lblFicDatim.Text="";
 					return;
 				}
-				string FEWRSSAN = lReturnConfig[0];
-				string FEMO = lReturnConfig[1];
-				string FEAN = lReturnConfig[2];
+				string FINESS = lReturnConfig[0];
+				string ANNEE = lReturnConfig[1];
+				string PERIODE = lReturnConfig[2];
 					
 				sbTrt.Text = "Importation de la feuille d\'extraction DATIM terminée";
 
 				pBar.PerformStep();
 				// The status chosen on screen is written to Config before the exe path is looked
-				// up, because RecupStatut at line 777 reads it back from there.
+				// up, because RecupStatut reads it back from there.
 				if(!CopieStatut())
 				{
 					AffErr("Erreur de recopie du statut de l\'établissement dans la table de configuration","Importation du fichier RSS annulée");
@@ -818,7 +818,7 @@ namespace ExtractDatim {
 					if(DialogResult.OK==folderBrowserDialog1.ShowDialog())
 					{
 						// A trailing separator is added so the value stored in Config keeps the
-						// same "folder\" shape. It is removed again at line 815 before the exe
+						// same "folder\" shape. It is removed again below before the exe
 						// name is appended.
 						paramWGENRSA=folderBrowserDialog1.SelectedPath+"\\";
 						pBar.PerformStep();
@@ -875,7 +875,7 @@ namespace ExtractDatim {
 					AffErr("Le repertoire : " + FicIntPath + " est introuvable","Importation du fichier RSS annulée");
 					return;
 				}
-				string sWildCard = FEWRSSAN + "." + FEMO + "." + FEAN + ".*.in.zip";
+				string sWildCard = FINESS + "." + ANNEE + "." + PERIODE + ".*.in.zip";
 				//début d'algo : rechercher sur le wildcard
 				string[] sRSSZipInt = System.IO.Directory.GetFiles(FicIntPath, sWildCard);
 
@@ -890,7 +890,7 @@ namespace ExtractDatim {
 					string sTrtTmp = (string) sRSSZipInt.GetValue(j);
 					sTrtTmp = Path.GetFileName(sTrtTmp);
 					// The saved file name is expected to follow the pattern
-					// FEWRSSAN.FEMO.FEAN.DDMMYYYYHHMMSS.in.zip, so the date starts at index 17
+					// FINESS.ANNEE.PERIODE.DDMMYYYYHHMMSS.in.zip, so the date starts at index 17
 					// only when the three prefix parts together with their dots take 17
 					// characters. A shorter or longer prefix shifts every substring, and a name
 					// under 31 characters throws.
@@ -961,7 +961,7 @@ namespace ExtractDatim {
 		{
 			//importation de fichier ctl
 
-			string cs = lblFicCtlTAS.Text;
+			string sFicEch = lblFicCtlTAS.Text;
 			//répertoire d\'extraction du fichier zip
 			string BD_PATH_ZIP = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wks"];
 
@@ -973,7 +973,7 @@ namespace ExtractDatim {
 
 
 
-			if(cs.Trim()=="")
+			if(sFicEch.Trim()=="")
 			{
 				AffErr("Vous devez sélectionner un fichier à importer","Traitement du fichier de RSS annulé");
 				return;
@@ -990,7 +990,7 @@ namespace ExtractDatim {
 			// The secured archive is unpacked into the wks folder. VerifImportRSS and
 			// ImportCtlDATIM then read the FicDef path under the application folder, with ".txt"
 			// added for the import.
-			if(!dll.lance_dllExtract_ficsec(CleZipSecur,cs,BD_PATH_ZIP))
+			if(!dll.lance_dllExtract_ficsec(CleZipSecur,sFicEch,BD_PATH_ZIP))
 			{	
 				pBar.PerformStep();pBar.PerformStep();
 				AffErr(dll.ErrMess,"Traitement du fichier de RSS définitifs annulé");
@@ -1032,7 +1032,7 @@ namespace ExtractDatim {
 		private void btnExportFicEtab_Click(object sender, System.EventArgs e)
 		{
 
-			DataTable GetSem = null;
+			DataTable dtRSSCand = null;
 			string DerRep="";
 			sbTrt.Text="Exportation du RSS Candidat en cours. Veuillez patienter...";
 			pBar.Visible=true;
@@ -1042,8 +1042,8 @@ namespace ExtractDatim {
 			pBar.Step=1;
 			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 			pBar.PerformStep();
-			GetSem = oTrt.Recup_RSS_Candidat();
-			if (GetSem == null)
+			dtRSSCand = oTrt.Recup_RSS_Candidat();
+			if (dtRSSCand == null)
 			{
 				AffErr(oTrt.ErrMess,"Exportation du fichier RSS candidat annulé");
 				
@@ -1080,7 +1080,7 @@ namespace ExtractDatim {
 			}
 			pBar.PerformStep();
 
-			 bool lRech=	oTrt.Export_RSS_Candidat(GetSem, this.saveFileDialog1.FileName); 
+			 bool lRech=	oTrt.Export_RSS_Candidat(dtRSSCand, this.saveFileDialog1.FileName); 
 			if(!lRech)
 			{
 				AffErr(oTrt.ErrMess,"Exportation du fichier RSS candidat annulée");
@@ -1119,7 +1119,7 @@ namespace ExtractDatim {
 			string BD_PATH_RSS = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wksFicRSS"];
 			string path_FicTAS = lblFicCtlTAS.Text;
 			string CTTmp_LEDDA = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["FicDef"];
-			DataTable sem = null;
+			DataTable dtCtl = null;
 			string DerRep="";
 	
 			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
@@ -1130,10 +1130,10 @@ namespace ExtractDatim {
 			pBar.Value=0;
 			pBar.Step=1;
 			pBar.PerformStep();
-			sem = oTrt.Recup_Fic_Ctl();
-			// The value 9 is passed to Export_Fic_Ctl as the record length.
-			int Plength =9; //longueur du fichier InFicCtl
-			if (sem == null)
+			dtCtl = oTrt.Recup_Fic_Ctl();
+			// 9 is the index of the NUMRSS column of T_CTL, matched against the stay number of the input file.
+			int iColNumRSS =9;
+			if (dtCtl == null)
 			{
 				AffErr(oTrt.ErrMess,"Exportation du fichier destiné à l\'outil de contrôle annulée");
 				return;
@@ -1165,7 +1165,7 @@ namespace ExtractDatim {
 				saveFileDialog1.FileName= DerRep + "\\SecRssCtl.zip";
 			}
 
-			if(!oTrt.Export_Fic_Ctl(sem, BD_PATH_RSS, this.saveFileDialog1.FileName, Plength, CTTmp_LEDDA))
+			if(!oTrt.Export_Fic_Ctl(dtCtl, BD_PATH_RSS, this.saveFileDialog1.FileName, iColNumRSS, CTTmp_LEDDA))
 			{
 				AffErr(oTrt.ErrMess,"Exportation du fichier destiné à l\'outil de contrôle annulée");
 				return;
@@ -1297,8 +1297,8 @@ namespace ExtractDatim {
 
 		public bool CopieStatut()
 		{
-			string BD_PATH_LOG = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
-			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH_LOG;
+			string BD_PATH = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
+			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH;
 			AccesBD accesBD = new AccesBD(sCnxStr); 
 			int iStatutEtab = -1;
 			if (this.rbtDGF.Checked) iStatutEtab = 1;
@@ -1326,12 +1326,12 @@ namespace ExtractDatim {
 		}
 		public bool CopieSP()
 		{
-			string BD_PATH_LOG = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
-			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH_LOG;
+			string BD_PATH = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
+			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH;
 			AccesBD accesBD = new AccesBD(sCnxStr); 
 			int iSP = -1;
 			// SP becomes 0, 1 or 2 according to the radio button, or -1 if none is checked. The
-			// check at line 1401 treats anything outside 0..2 as unset only for ex-OQN.
+			// check in btnTrtFicReq_Click treats anything outside 0..2 as unset only for ex-OQN.
 			if (this.rbtindiff.Checked) iSP = 0;
 			
 			if (this.rbtUM.Checked) iSP = 1;
@@ -1360,8 +1360,8 @@ namespace ExtractDatim {
 			return true;
 		}
 		public bool CopieTrt(string sTrt)
-		{	string BD_PATH_LOG = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
-			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH_LOG;
+		{	string BD_PATH = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
+			string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH;
 			AccesBD accesBD = new AccesBD(sCnxStr); 
 
 			// Single quotes in the stored treatment path are doubled for the SQL literal.
@@ -1401,7 +1401,7 @@ namespace ExtractDatim {
 					{
 						rbtindiff.Checked=true;
 					}
-					// CopieSP is called before RecupSP at line 1361, so INIT_SP reflects the
+					// CopieSP is called before RecupSP, so INIT_SP reflects the
 					// current radio selection.
 					CopieSP();
 
@@ -1484,13 +1484,13 @@ namespace ExtractDatim {
 				AffErr("Feuille d\'extraction inexploitable : format incorrect","Traitement annulé");
 				return;
 			}
-			string FEWRSSAN1 = result1[0];
-			string FEMO1 = result1[1];
-			string FEAN1 = result1[2];
-			// Convert.ToInt32 throws if the sheet gives a non-numeric month or year. tConfig only
+			string FINESS = result1[0];
+			string ANNEE = result1[1];
+			string PERIODE = result1[2];
+			// Convert.ToInt32 throws if the sheet gives a non-numeric year or period. tConfig only
 			// checks for a null result.
-			int moi1 = System.Convert.ToInt32(FEMO1); //mois en int pour tirage au sort
-			int an1 = System.Convert.ToInt32(FEAN1);
+			int iAnnee = System.Convert.ToInt32(ANNEE); //année en int pour tirage au sort
+			int iPeriode = System.Convert.ToInt32(PERIODE);
 
 
 
@@ -1505,15 +1505,15 @@ namespace ExtractDatim {
 
 			// This rebuilds the date stamp from the list label by removing the text and separators
 			// that were added when the list was filled. "Traitement du 05/03/2009 à 14:22:10"
-			// becomes "0503200914221", so the text at line 873 and the text removed here must stay
+			// becomes "05032009142210", so the text in btnRechFic_Click and the text removed here must stay
 			// identical.
-			string sleTrt = lstRSSCand.SelectedItem.ToString().Replace("Traitement du ","").Replace("/","").Replace(" à ","").Replace(":","");
+			string sDateTrt = lstRSSCand.SelectedItem.ToString().Replace("Traitement du ","").Replace("/","").Replace(" à ","").Replace(":","");
 		
-			// The name built here must match a file found by the wildcard at line 859, so the
+			// The name built here must match a file found by the wildcard in btnRechFic_Click, so the
 			// prefix values and their order have to be the same as in the import step.
-			string rtSql = FicIntPath + "\\" + "sauvegarde" + "\\" + FEWRSSAN1 + "." + FEMO1 + "." + FEAN1 + "." + sleTrt + ".in.zip";
+			string sFicTrt = FicIntPath + "\\" + "sauvegarde" + "\\" + FINESS + "." + ANNEE + "." + PERIODE + "." + sDateTrt + ".in.zip";
 			
-			RSS_def = oTrt.RecupRSSGroupe(rtSql,iStatut);
+			RSS_def = oTrt.RecupRSSGroupe(sFicTrt,iStatut);
 			pBar.PerformStep();
 			if(RSS_def == null)
 			{
@@ -1522,7 +1522,7 @@ namespace ExtractDatim {
 			}
 			
 			pBar.PerformStep();
-			if(!CopieTrt(rtSql))
+			if(!CopieTrt(sFicTrt))
 			{
 				AffErr("Erreur de recopie du traitement choisi dans la table de configuration","Traitement annulé");
 				return;
@@ -1553,7 +1553,7 @@ namespace ExtractDatim {
 			string texte_fichier_DATIM = sr.ReadToEnd(); //texte_fichier_DATIM sauvegarde le contenu de la feuille d'extraction
 			sr.Close();
 			pBar.PerformStep();
-			if(!oTrt.tt_DATIM(this.sCnxStr, this.sPathApplication, texte_fichier_DATIM, sPathApplication + "\\wks\\rsawks.txt", FEWRSSAN1, SSR, LS, PSY, SUPP_SSR_SPEC, iStatut, moi1, an1, TYP_ETAB)) 
+			if(!oTrt.tt_DATIM(this.sCnxStr, this.sPathApplication, texte_fichier_DATIM, sPathApplication + "\\wks\\rsawks.txt", FINESS, SSR, LS, PSY, SUPP_SSR_SPEC, iStatut, iAnnee, iPeriode, TYP_ETAB)) 
 			{
 					
 					AffErr(oTrt.ErrMess,"Traitement annulé");
@@ -1643,13 +1643,13 @@ namespace ExtractDatim {
 		private void btnListNumRSS_Click(object sender, System.EventArgs e)
 		{
 			//création puis affichage de la liste des numéros RSS à contrôler
-			String sN1 = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wks"] + "Liste_No_RSS_a_controler.txt";
+			String sFicListe = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wks"] + "Liste_No_RSS_a_controler.txt";
 
 			string BD_PATH_RSS = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wksFicRSS"];
 			
-			DataTable sem = oTrt.Recup_Fic_Ctl_Aff();
+			DataTable dtCtl = oTrt.Recup_Fic_Ctl_Aff();
 	
-			if(!oTrt.Aff_Fic_Ctl(sem, BD_PATH_RSS, sN1))
+			if(!oTrt.Aff_Fic_Ctl(dtCtl, BD_PATH_RSS, sFicListe))
 			{	
 				AffErr("Impossible de créer la liste des numéros RSS à contrôler : " + oTrt.ErrMess,"Exportation du fichier destiné à l\'outil de contrôle annulée");
 				return;
@@ -1657,7 +1657,7 @@ namespace ExtractDatim {
 					
 			System.Diagnostics.Process p = new System.Diagnostics.Process();
 			System.Diagnostics.ProcessStartInfo pInfo = new System.Diagnostics.ProcessStartInfo();
-			pInfo.FileName = sN1;
+			pInfo.FileName = sFicListe;
 			p.StartInfo = pInfo;
 			p.Start();
 			// WaitForExit blocks the interface until the program that opens the list is closed.

@@ -645,14 +645,14 @@ namespace ExtractDatim
                 return false;
             }
             
-            int lignes, sortie, strLen;
+            int lignes, nbcol, strLen;
             string strRead, strReadF;
             //Fichier source
             FileStream srcIn = new FileStream(sNomFic, FileMode.Open);
             StreamReader streamIn = new StreamReader(srcIn, Encoding.Default);
 
             // Vérif headers conformes 
-            sortie = 0;
+            nbcol = 0;
             // On lit le fichier de table
             StreamReader streamTable = new StreamReader(sAdTable, Encoding.Default);
             //Jusqu'à la fin(strReadF null)
@@ -661,7 +661,7 @@ namespace ExtractDatim
                 strReadF = streamTable.ReadLine();
                 // Retour traité?
                 if (strReadF != null){
-                    sortie=sortie+1;// Dire qu'un en plus
+                    nbcol=nbcol+1;// Dire qu'un en plus
                     }                
                 } while (strReadF != null);// Fin de la feuille des headers
             // Fermeture fichier des colonnes
@@ -680,7 +680,7 @@ namespace ExtractDatim
                         //Controle du bon formatage du fichier, il ne doit pas avoir les guillements en plus comme dans les fichiers model
                         strLen=strRead.Split(delimiter).Length; 
                         //Le nombre de champs doit correspondre aux headers
-                        if (strLen != sortie)
+                        if (strLen != nbcol)
                         {
                             ErrMess = "Format du fichier incorrect";
                             streamIn.Close();
@@ -965,7 +965,7 @@ namespace ExtractDatim
             string sKey = "<ZIP_KEY>";
             //fichier de sortie
             string sNomFicOut = sPathApplication + ConfigurationSettings.AppSettings["RSSCand"];
-            string sCtlVersion = "0";
+            string sSP = "0";
             string sDelim = "|";
             //Calcul fidélité plus safe en passant par le xml (l'utilisateur ne peut pas toucher, ce n'est pas le cas de toutes les valeurs du cartouche)
             string[] sPath = System.IO.Directory.GetFiles(sPathApplication + "\\wks\\zip", "*.xml");
@@ -1013,13 +1013,13 @@ namespace ExtractDatim
 
             if (sStatut == "2")
             {
-                sCtlVersion = Convert.ToString(RecupSP());
+                sSP = Convert.ToString(RecupSP());
             }
             // The header line is period + year + status + palliative-care value (or "0" when the
             // status is not 2) + the signature of the stays and UM files. The import side skips
             // the first five characters, so a period longer than one digit or a year other than
             // four digits would shift the comparison.
-            fs.WriteLine(sPeriode + sAnnee + sStatut + sCtlVersion + oCtl.CalculVersion(sListFic));
+            fs.WriteLine(sPeriode + sAnnee + sStatut + sSP + oCtl.CalculVersion(sListFic));
 
             if (!RemplirFichierSep(fs, dtable.TableName, sCommandString, sDelim))
             {
@@ -1183,7 +1183,7 @@ namespace ExtractDatim
             string sStatut = RecupStatut().ToString();
             if (sStatut == "-1")
                 return false;
-            string sCtlVersion = "0";
+            string sSP = "0";
             //Liste des fichiers de traitement pour la signature de fichier
             string[] sListFic = { SFicEnt, sFicUmOut };
             
@@ -1230,12 +1230,12 @@ namespace ExtractDatim
 
             if (sStatut == "2")
             {
-                sCtlVersion = Convert.ToString(RecupSP());
+                sSP = Convert.ToString(RecupSP());
             }
             // The header keeps the period and year taken from the candidate file, then appends the
             // current status, palliative-care value and a signature computed over the control
             // input file and the UM file, not over the stays file used for the candidate export.
-            fs.WriteLine( sLigne + sStatut + sCtlVersion + oCtl.CalculVersion(sListFic));//Récup la ligne ramené par le fichier passé en arg avant + version
+            fs.WriteLine( sLigne + sStatut + sSP + oCtl.CalculVersion(sListFic));//Récup la ligne ramené par le fichier passé en arg avant + version
 
             if (!RemplirFichierSep(SFicEnt, fs, dtable.TableName, sCommandString, sDelim, icol))
             {
@@ -1433,44 +1433,44 @@ namespace ExtractDatim
                 ErrMess = "Le fichier : " + FicXml+" est introuvable";
                 return null;
             }
-            XmlTextReader txtRturn = new XmlTextReader(FicXml);
+            XmlTextReader objXmlReader = new XmlTextReader(FicXml);
             // External resolution is turned off, so the sheet cannot pull in other files or URLs
             // while it is read.
-            txtRturn.XmlResolver = null;
+            objXmlReader.XmlResolver = null;
             //Tableau de la configuration
             string[] aConf = new string[3];
-            int nblig = 0;
+            int nbval = 0;
 
             try
             {
                 //On passe en revue le fichier XML jusqu'à la fin
-                while (txtRturn.Read())
+                while (objXmlReader.Read())
                 {
                     // The loop stops after three matched elements. A FINESS, annee or periode
                     // element that appears twice counts twice and can leave another slot null.
-                    if (nblig == 3)
+                    if (nbval == 3)
                         break;
                     //Récupération du FINESS
-                    if (txtRturn.Name == "FINESS" && txtRturn.NodeType == XmlNodeType.Element)
+                    if (objXmlReader.Name == "FINESS" && objXmlReader.NodeType == XmlNodeType.Element)
                     {
                         // go to the text node and read the value
-                        txtRturn.Read();
-                        aConf[0] = txtRturn.Value;
-                        nblig++;
+                        objXmlReader.Read();
+                        aConf[0] = objXmlReader.Value;
+                        nbval++;
                     }
-                    if (txtRturn.Name == "annee" && txtRturn.NodeType == XmlNodeType.Element)
+                    if (objXmlReader.Name == "annee" && objXmlReader.NodeType == XmlNodeType.Element)
                     {
                         // go to the text node and read the value
-                        txtRturn.Read();
-                        aConf[1] = txtRturn.Value;
-                        nblig++;
+                        objXmlReader.Read();
+                        aConf[1] = objXmlReader.Value;
+                        nbval++;
                     }
-                    if (txtRturn.Name == "periode" && txtRturn.NodeType == XmlNodeType.Element)
+                    if (objXmlReader.Name == "periode" && objXmlReader.NodeType == XmlNodeType.Element)
                     {
                         // go to the text node and read the value
-                        txtRturn.Read();
-                        aConf[2] = txtRturn.Value;
-                        nblig++;
+                        objXmlReader.Read();
+                        aConf[2] = objXmlReader.Value;
+                        nbval++;
                     }
                 }
                 return aConf;
@@ -1489,7 +1489,7 @@ namespace ExtractDatim
             }
             finally
             {
-                txtRturn.Close();
+                objXmlReader.Close();
             }
         }
         //Fonction permettant de vérifier la feuille d'extraction DATIM
@@ -1797,16 +1797,16 @@ namespace ExtractDatim
                         if (sLig.Length >= 115)
                         {
                             // The format version sits at offset 9 on three characters, and the
-                            // activity number is seven characters long. Its offset is 24 for
+                            // stay number is seven characters long. Its offset is 24 for
                             // versions 107 and 108 and 27 for versions 109 to 112. Any other
                             // version stops the whole export, even after lines have already been
                             // written.
-                            string sStatutActi = sLig.Substring(9, 3);
-                            string sNActi;
-                            if (sStatutActi == "107" || sStatutActi == "108")
-                                sNActi = sLig.Substring(24, 7);
-                            else if (sStatutActi == "109" || sStatutActi == "110" || sStatutActi == "111" || sStatutActi == "112")
-                                sNActi = sLig.Substring(27, 7);
+                            string sVersion = sLig.Substring(9, 3);
+                            string sNumRSS;
+                            if (sVersion == "107" || sVersion == "108")
+                                sNumRSS = sLig.Substring(24, 7);
+                            else if (sVersion == "109" || sVersion == "110" || sVersion == "111" || sVersion == "112")
+                                sNumRSS = sLig.Substring(27, 7);
                             else
                             {
                                 ErrMess = "Version de Format incorrect. Fichier non exporté : " + sLig;
@@ -1817,7 +1817,7 @@ namespace ExtractDatim
                             // icol) followed by "|" and the raw input line. The row prefix is
                             // restored after each write, so one row can produce several output
                             // lines, one per matching input line.
-                            if (sNActi.Trim() == drow[icol].ToString().Trim())
+                            if (sNumRSS.Trim() == drow[icol].ToString().Trim())
                             {
                                 sLigReg = sLig;
                                 sLine = sLigne;
@@ -1862,8 +1862,8 @@ namespace ExtractDatim
                 ErrMess = "Trimestre du fichier d'extraction erroné.";
                 return false;
             }
-            Regex objNotWholeWordPattern = new Regex("^[0-9]{4}$");
-            if (!objNotWholeWordPattern.IsMatch((iAnnee).ToString()))
+            Regex regex_an = new Regex("^[0-9]{4}$");
+            if (!regex_an.IsMatch((iAnnee).ToString()))
             {
                 ErrMess = "Année du fichier d'extraction erronée.";
                 return false;
@@ -1969,8 +1969,8 @@ namespace ExtractDatim
         {
             ErrMess = "";
 
-            string sChoix = fi.DirectoryName +	ConfigurationSettings.AppSettings["bd"];
-            string sConn = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + sChoix;
+            string sWorkSpaceAccess = fi.DirectoryName +	ConfigurationSettings.AppSettings["bd"];
+            string sConn = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + sWorkSpaceAccess;
 
             AccesBD oBD = new AccesBD(sConn);
 
@@ -2347,17 +2347,17 @@ namespace ExtractDatim
 
 			//Datum du fichier en entrée
 			string[] sTabIn; //Pour récupération des champs du nom de fichier
-			string sMoisIn, sMultiAnIn, sCompteurIn, sPrefixeIn, sRepIn, sNomIn, sFicZipOut;
+			string sFinessIn, sAnneeIn, sPeriodeIn, sPrefixeIn, sRepIn, sNomIn, sFicZipOut;
 			sRepIn = sFicTrt.Substring(0, sFicTrt.LastIndexOf("\\"));//on obtient le répertoire du fichier passé en entrée
 			sNomIn = sFicTrt.Substring(sFicTrt.LastIndexOf("\\") + 1);//on obtient le nom du fichier passé en entrée
 
 			//On sépare le nom du fichier en entrée aux endroits du caractère de séparation '.'
 			sTabIn = sNomIn.Split('.');//on met les différents éléments du nom du fichier en entrée dans un table (.)
-			sMoisIn = sTabIn[0];
-			sMultiAnIn = sTabIn[1];
-			sCompteurIn = sTabIn[2];
+			sFinessIn = sTabIn[0];
+			sAnneeIn = sTabIn[1];
+			sPeriodeIn = sTabIn[2];
 			//préfixe commun des noms de fichiers attendus
-			sPrefixeIn = sMoisIn + "." + sMultiAnIn + "." + sCompteurIn + ".";
+			sPrefixeIn = sFinessIn + "." + sAnneeIn + "." + sPeriodeIn + ".";
 			//on calcule le nom du zip de sortie à partir duquel on cherchera la cohérence
 			sFicZipOut = sRepIn + "\\" + sPrefixeIn + sTabIn[3] + ".out.zip";
 			//En fonction du statut, on définit le nom de la DLL utilisée pour la vérification de cohérence ainsi que le nom du zip de centralisation
