@@ -741,7 +741,7 @@ namespace ExtractDatim {
 					return;
 				}
 				pBar.PerformStep();
-				string[] lReturnConfig = oTrt.tConfig( (string)FilesInWksZip.GetValue(0));
+				string[] lReturnConfig = oTrt.tConfig( FilesInWksZip[0]);
 
 				if(lReturnConfig==null)
 				{
@@ -887,8 +887,7 @@ namespace ExtractDatim {
 				System.Windows.Forms.MessageBox.Show("Veuillez choisir le traitement que vous souhaitez utiliser parmi la liste indiquée après avoir vérifié vos paramètres de configuration.");
 				for(int j = 0; j < sRSSZipInt.Length; j++)
 				{
-					string sTrtTmp = (string) sRSSZipInt.GetValue(j);
-					sTrtTmp = Path.GetFileName(sTrtTmp);
+					string sTrtTmp = Path.GetFileName(sRSSZipInt[j]);
 					// The saved file name is expected to follow the pattern
 					// FINESS.ANNEE.PERIODE.DDMMYYYYHHMMSS.in.zip, so the date starts at index 17
 					// only when the three prefix parts together with their dots take 17
@@ -1117,7 +1116,6 @@ namespace ExtractDatim {
 		private void btnExportFicCtl_Click(object sender, System.EventArgs e)
 		{
 			string BD_PATH_RSS = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["wksFicRSS"];
-			string path_FicTAS = lblFicCtlTAS.Text;
 			string CTTmp_LEDDA = sPathApplication + System.Configuration.ConfigurationSettings.AppSettings["FicDef"];
 			DataTable dtCtl = null;
 			string DerRep="";
@@ -1388,10 +1386,6 @@ namespace ExtractDatim {
 					result=sConfig.Split(';'); //récupération dans un tableau qui contient la valeur1=path2=adresse,valeur3=nom du fichier txt parametre dll, valeur4=password dll 
 
 					FicIntPath = "";
-					string BD_PATH = fi.DirectoryName + System.Configuration.ConfigurationSettings.AppSettings["bd"];
-					string sCnxStr = "provider = Microsoft.Jet.OLEDB.4.0;Data Source=" + BD_PATH;
-					
-					AccesBD accesBD = new AccesBD(sCnxStr); 
 
 
 
@@ -1405,7 +1399,6 @@ namespace ExtractDatim {
 					// current radio selection.
 					CopieSP();
 
-			DataTable dummy = null;
 			string RSS_def = null;
 			StreamReader sr=null;
 				System.Boolean SSR = chkSSR.Checked ;
@@ -1478,7 +1471,7 @@ namespace ExtractDatim {
 			}
 			pBar.PerformStep();
 
-			result1 = oTrt.tConfig((string)FilesInWksZip.GetValue(0));
+			result1 = oTrt.tConfig(FilesInWksZip[0]);
 			if(result1 == null)
 			{
 				AffErr("Feuille d\'extraction inexploitable : format incorrect","Traitement annulé");
@@ -1533,7 +1526,7 @@ namespace ExtractDatim {
 			// The timer repaints the form with Invalidate while VerifCoher runs. On the error path
 			// the timer stays enabled.
 			this.timer1.Enabled=true;
-			if(!oTrt.VerifCoher(RSS_def, (string)FilesInWksZip.GetValue(0),iStatut,INIT_SP)) 
+			if(!oTrt.VerifCoher(RSS_def, FilesInWksZip[0],iStatut,INIT_SP)) 
 			{
 				AffErr(oTrt.ErrMess,"Traitement annulé");
 				return;
@@ -1549,7 +1542,7 @@ namespace ExtractDatim {
 
 			this.Refresh();
 			pBar.PerformStep();
-			sr = new StreamReader((string)FilesInWksZip.GetValue(0), Encoding.Default);
+			sr = new StreamReader(FilesInWksZip[0], Encoding.Default);
 			string texte_fichier_DATIM = sr.ReadToEnd(); //texte_fichier_DATIM sauvegarde le contenu de la feuille d'extraction
 			sr.Close();
 			pBar.PerformStep();

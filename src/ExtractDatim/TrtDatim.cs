@@ -271,7 +271,6 @@ namespace ExtractDatim
                 {
                     if (!StockFicInTmp(sFicPathSor, sFicTmp, false))
                     {
-                        ErrMess = ErrMess;
                         return false;
                     }
                     // This reads the copy made just above, because the output file itself is rewritten
@@ -954,8 +953,6 @@ namespace ExtractDatim
         public Boolean Export_RSS_Candidat(DataTable dtable, string sZipName)
         {
             ErrMess = "";
-            Fonctions oFct = new Fonctions();
-            string sWorkSpaceAccess = fi.DirectoryName + ConfigurationSettings.AppSettings["bd"];
 
             string[] sListFic = { sPathApplication + ConfigurationSettings.AppSettings["wksFicRSS"], sPathApplication + ConfigurationSettings.AppSettings["FicUM"] };
 
@@ -1023,7 +1020,6 @@ namespace ExtractDatim
 
             if (!RemplirFichierSep(fs, dtable.TableName, sCommandString, sDelim))
             {
-                ErrMess = ErrMess;
                 fs.Close();
                 return false;
             }
@@ -1056,7 +1052,6 @@ namespace ExtractDatim
 
         public Boolean Aff_Fic_Ctl(DataTable dTable, string SFicEnt, string sFileName)
         {
-            Fonctions oFct = new Fonctions();
             ErrMess = "";
             string sDelim = "|";
             nblig = -1;
@@ -1088,10 +1083,7 @@ namespace ExtractDatim
             }
 
             // A missing configuration still writes the header with "?" values; it is not blocking.
-            if (!this.Cartouche(fs))
-            {
-                ErrMess = ErrMess;
-            }
+            this.Cartouche(fs);
 
             fs.WriteLine("");
 
@@ -1165,10 +1157,7 @@ namespace ExtractDatim
         {
             //Clef du zip
             string sKey = "<ZIP_KEY>";
-            Fonctions oFct = new Fonctions();
             ErrMess = "";
-            //chemin de la base mdb running
-            string sWorkSpaceAccess = fi.DirectoryName + ConfigurationSettings.AppSettings["bd"];
             string sDelim = "|";
             nblig = -1;
             string sCommandString;
@@ -1575,7 +1564,6 @@ namespace ExtractDatim
         public Boolean RemplirFichierSep(StreamWriter fs, string sNomTable, string sCommandString, string sep)
         {
             ErrMess = "";
-            Fonctions objFonction = new Fonctions();
             int i;
 
             //chemin de la base mdb running
@@ -1863,7 +1851,7 @@ namespace ExtractDatim
                 return false;
             }
             Regex regex_an = new Regex("^[0-9]{4}$");
-            if (!regex_an.IsMatch((iAnnee).ToString()))
+            if (!regex_an.IsMatch(iAnnee.ToString()))
             {
                 ErrMess = "Année du fichier d'extraction erronée.";
                 return false;
@@ -1881,7 +1869,6 @@ namespace ExtractDatim
                 }
                 else
                 {
-                    ErrMess = ErrMess;
                     return false;
                 }
             }
@@ -1905,12 +1892,11 @@ namespace ExtractDatim
             //Controle de cohérence entre les rss de la feuille d'extraction et les rss en entrée            
             AccesBD oBD = new AccesBD(sConnectString);
             int iNbEnrreg;
-            AccesBD oCmd = oBD;
             // Single quotes are doubled because the value is inserted into the SQL text.
             string sFiness = (SFINESS == null) ? null : SFINESS.Replace("'", "''");
             // Any stay whose FINESS or exit year differs from the extraction sheet counts against
             // the check, so one stray record rejects the whole file.
-            iNbEnrreg = System.Convert.ToInt32(oCmd.doREQ_SEL("SELECT COUNT(*) FROM T_RSA WHERE FINESS<>'" + sFiness + "' OR ANSOR <>'" + iAnnee.ToString() + "'"));
+            iNbEnrreg = System.Convert.ToInt32(oBD.doREQ_SEL("SELECT COUNT(*) FROM T_RSA WHERE FINESS<>'" + sFiness + "' OR ANSOR <>'" + iAnnee.ToString() + "'"));
             if (iNbEnrreg > 0)
             {
                 ErrMess = "Incohérence entre le fichier de RSS et la feuille d'extraction DATIM (FINESS/Période discordants)";
@@ -2298,7 +2284,6 @@ namespace ExtractDatim
 			}
 			catch (NullReferenceException)
 			{
-				ErrMess = ErrMess;
 				return null;
 			}
 			sTrtChoisi = tabConfig[4];
@@ -2488,7 +2473,6 @@ namespace ExtractDatim
 				// recreated before the copy.
 				if (!StockFicInTmp(aFics[0], sFicOut, true))
 				{
-					ErrMess = ErrMess;
 					return false;
 				}
 			}
