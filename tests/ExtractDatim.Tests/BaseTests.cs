@@ -18,7 +18,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J1_NouvelleInstallation_SansExport_Statut1()
+		public void NouvelleInstallation_SansExport_Statut1()
 		{
 			TrtDatim oTrt = new TrtDatim();
 			Assert.False(oTrt.RechExportOK());
@@ -27,7 +27,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J1_ConfigCorrompue_Signalee()
+		public void ConfigCorrompue_Signalee()
 		{
 			Assert.True(Appli.BD.doREQ_ACT("INSERT INTO Config VALUES (2, '0', '', '', '1', '', '0')"));
 			TrtDatim oTrt = new TrtDatim();
@@ -84,7 +84,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J9_Panier_AcceptepuisRefuseSiModifie()
+		public void Panier_AcceptepuisRefuseSiModifie()
 		{
 			string sRep = Appli.Temp();
 			Appli.Ecrire(sRep + "/fe.xml", Donnees.Feuille("750000001", 2005, 1));
@@ -100,7 +100,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J10_RSA2DATIM_Ligne211()
+		public void RSA2DATIM_Ligne211()
 		{
 			string sRep = Appli.Temp();
 			string sRsa = Donnees.Rsa211(1, "I10", "", new[] { "E119" }, new[] { "DEQP003", "YYYY600" });
@@ -111,7 +111,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J11_IniFile_EcritureLectureSuppression()
+		public void IniFile_EcritureLectureSuppression()
 		{
 			Ini.IniFile oIni = new Ini.IniFile(Appli.Temp() + "\\ledda.ini");
 			oIni.IniWriteValue("Config", "Statut", "2");
@@ -127,7 +127,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J12_CalculDateFin_TrimestreEtErreur()
+		public void CalculDateFin_TrimestreEtErreur()
 		{
 			Fonctions oFct = new Fonctions();
 			Assert.Equal("30/09/2005", oFct.CalculDateFin("2005", "3", true));

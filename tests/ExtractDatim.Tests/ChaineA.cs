@@ -61,7 +61,7 @@ namespace ExtractDatim.Tests
 			Assert.True(Frm.bEnregistrePanier(Rep + "/fe.xml", Rep + "/fe.zip", Rep));
 		}
 
-		// J2 : feuille importée, statut recopié, dossier du groupage indiqué, traitement trouvé
+		// Feuille importée, statut recopié, dossier du groupage indiqué, traitement trouvé
 		public string ImporterFeuille()
 		{
 			Assert.True(Trt.StockExportOK("0"));
@@ -81,7 +81,7 @@ namespace ExtractDatim.Tests
 			return sRepGrp + "\\sauvegarde\\" + aConf[0] + "." + aConf[1] + "." + aConf[2] + "." + HORODATE + ".in.zip";
 		}
 
-		// J3 : RSS groupés extraits du traitement choisi, SP et traitement recopiés
+		// RSS groupés extraits du traitement choisi, SP et traitement recopiés
 		public void Preparer()
 		{
 			string sTrt = ImporterFeuille();
@@ -91,14 +91,14 @@ namespace ExtractDatim.Tests
 			Assert.True(Frm.CopieTrt(sTrt));
 		}
 
-		// J3 jusqu'à VerifCoher (conversion, transcodage, RSA chargés, contrôle FINESS/année)
+		// Traitement jusqu'à VerifCoher (conversion, transcodage, RSA chargés, contrôle FINESS/année)
 		public bool Verifier()
 		{
 			Preparer();
 			return Trt.VerifCoher(RSS_def, Xml, Statut, Trt.RecupSP());
 		}
 
-		// J3 jusqu'au bout : activités de la feuille dans RES_EXTRACT
+		// Traitement jusqu'au bout : activités de la feuille dans RES_EXTRACT
 		public bool Traiter()
 		{
 			Assert.True(Verifier(), Trt.ErrMess);
@@ -108,7 +108,7 @@ namespace ExtractDatim.Tests
 				false, false, false, 1, Statut, 2005, 1, Statut == 2 ? 6 : 1);
 		}
 
-		// J4 : candidats exportés hors du dossier du programme, puis dépaquetés
+		// Candidats exportés hors du dossier du programme, puis dépaquetés
 		public string Exporter()
 		{
 			Assert.True(Traiter(), Trt.ErrMess);

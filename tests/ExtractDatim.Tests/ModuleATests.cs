@@ -9,7 +9,7 @@ namespace ExtractDatim.Tests
 	public class ModuleATests
 	{
 		[Fact]
-		public void J2_J4_Statut1_CandidatsExportes()
+		public void Statut1_CandidatsExportes()
 		{
 			ChaineA c = new ChaineA(1);
 			string sCand = c.Exporter();
@@ -30,7 +30,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J3_Statut2_AGRAF_DeuxFichiers()
+		public void Statut2_AGRAF_DeuxFichiers()
 		{
 			ChaineA c = new ChaineA(2);
 			Assert.True(c.Traiter(), c.Trt.ErrMess);
@@ -40,7 +40,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J3_Statut2_AnneeSansTable_SortieVide()
+		public void Statut2_AnneeSansTable_SortieVide()
 		{
 			ChaineA c = new ChaineA(2);
 			c.Preparer();
@@ -54,7 +54,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J3_FinessDiscordant_Refuse()
+		public void FinessDiscordant_Refuse()
 		{
 			ChaineA c = new ChaineA(1, "750000002");
 			Assert.False(c.Verifier());
@@ -62,7 +62,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J3_ActiviteType2NonCompilable_Arrete()
+		public void ActiviteType2NonCompilable_Arrete()
 		{
 			ChaineA c = new ChaineA(1, Donnees.FINESS, "oACBD.inconnu();");
 			Assert.False(c.Traiter());

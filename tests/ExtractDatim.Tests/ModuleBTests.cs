@@ -35,7 +35,7 @@ namespace ExtractDatim.Tests
 			return c.Rep + "/SecRssDef.zip";
 		}
 
-		// J5 : le fichier dépaqueté dans wks, contrôlé puis importé dans T_CTL
+		// Le fichier dépaqueté dans wks, contrôlé puis importé dans T_CTL
 		private bool Importer(string sZip, TrtDatim oTrt)
 		{
 			DllSecur dll = new DllSecur();
@@ -48,7 +48,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J5_J6_FichierDeControleExporte()
+		public void FichierDeControleExporte()
 		{
 			TrtDatim oTrt = new TrtDatim();
 			Assert.True(Importer(Definitif(null, "|"), oTrt), oTrt.ErrMess);
@@ -71,7 +71,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J7_ListeDesNumerosAControler()
+		public void ListeDesNumerosAControler()
 		{
 			TrtDatim oTrt = new TrtDatim();
 			Assert.True(Importer(Definitif(null, "|"), oTrt), oTrt.ErrMess);
@@ -84,7 +84,7 @@ namespace ExtractDatim.Tests
 		}
 
 		[Fact]
-		public void J5_ErreursDuFichierDefinitif()
+		public void ErreursDuFichierDefinitif()
 		{
 			TrtDatim oTrt = new TrtDatim();
 			// en-tête d'un autre passage du module A
