@@ -1419,7 +1419,7 @@ namespace ExtractDatim {
 				}
 
 				
-				string[] FilesInWksZip=null, result1=null;
+				string[] FilesInWksZip=null, lReturnConfig=null;
 		
 			pBar.Visible=true;
 			pBar.Minimum=0;
@@ -1471,15 +1471,15 @@ namespace ExtractDatim {
 			}
 			pBar.PerformStep();
 
-			result1 = oTrt.tConfig(FilesInWksZip[0]);
-			if(result1 == null)
+			lReturnConfig = oTrt.tConfig(FilesInWksZip[0]);
+			if(lReturnConfig == null)
 			{
 				AffErr("Feuille d\'extraction inexploitable : format incorrect","Traitement annulé");
 				return;
 			}
-			string FINESS = result1[0];
-			string ANNEE = result1[1];
-			string PERIODE = result1[2];
+			string FINESS = lReturnConfig[0];
+			string ANNEE = lReturnConfig[1];
+			string PERIODE = lReturnConfig[2];
 			// Convert.ToInt32 throws if the sheet gives a non-numeric year or period. tConfig only
 			// checks for a null result.
 			int iAnnee = System.Convert.ToInt32(ANNEE); //année en int pour tirage au sort

@@ -147,7 +147,7 @@ namespace ExtractDatim
             CDllGenrsa oCall = new CDllGenrsa();
             string sFileTrans = sPathApplication + ConfigurationSettings.AppSettings["FicTrans"];
             string sFicTab = null;
-            short sA = -1;
+            short iDll = -1;
             //fichier de log de la dll Genrsa
             string sFicLog = sPathApplication + ConfigurationSettings.AppSettings["FicLog"];
             //fichier des unités médicales incohérentes de la dll Genrsa
@@ -161,7 +161,7 @@ namespace ExtractDatim
             //consitution d'un fichier temporaire inutile au traitement mais obligatoire dans le traitement genrsa pour les rss sauvegardés
             string sFicTmp = sRepwks + "tmp.txt";
 
-            string sTFAc = "";
+            string sVerGenrsa = "";
 
             //Récupération du fichier d'UM
             if (!RecupUm(RecupTrtChoisi(), iStatut))
@@ -210,31 +210,31 @@ namespace ExtractDatim
                 //controle Etab et dates NGAP
                 if (bNouvRSS)
                 {
-                    sTFAc = "";
+                    sVerGenrsa = "";
                     // The period and year are joined as text, so "12005" means period 1 of 2005.
                     // Only the periods of 2005 choose a dated table and mode; every other year
-                    // uses the default table directory with sA left at -1.
+                    // uses the default table directory with iDll left at -1.
                     switch (sTrim + sAnnee)
                     {
                         case "12005":
                         case "22005":
                             sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabDGFT2"];
-                            sA = 1;
+                            iDll = 1;
                             break;
                         case "32005":
                             sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabDGFT4"];
-                            sA = 1;
+                            iDll = 1;
                             break;
                         case "42005":
                             sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabDGFT4"];
-                            sA = 2;
-                            sTFAc = "9.9.3";
+                            iDll = 2;
+                            sVerGenrsa = "9.9.3";
                             break;
                         default:
                             sFicTab = sPathApplication + ConfigurationSettings.AppSettings["RepTab"];
                             break;
                     }
-                    ll_retour = oCall.lance_DllGenrsa(sA, sFicPathEnt, sFicPathSor, sFicTab, sFicUm, sFileTrans, sFicLog, sFicDiff, sTFAc);
+                    ll_retour = oCall.lance_DllGenrsa(iDll, sFicPathEnt, sFicPathSor, sFicTab, sFicUm, sFileTrans, sFicLog, sFicDiff, sVerGenrsa);
                 }
                 else
                 {
@@ -253,18 +253,18 @@ namespace ExtractDatim
                     case "22005":
                     case "32005":
                         sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabOQNT3"];
-                        sA = 1;
+                        iDll = 1;
                         break;
                     case "42005":
                         sFicTab = sPathApplication + ConfigurationSettings.AppSettings["TabOQNT4"];
-                        sA = 1;
+                        iDll = 1;
                         break;
                     default:
                         sFicTab = sPathApplication + ConfigurationSettings.AppSettings["RepTab"];
                         break;
                 }
 
-                ll_retour = oCall.lance_DllAgraf(sA, sFicPathEnt, sFicPathSor, sFicTab, sFileTrans, sFicLog, sFicErr, sFicRes, sFicDiff, iSoinsP);
+                ll_retour = oCall.lance_DllAgraf(iDll, sFicPathEnt, sFicPathSor, sFicTab, sFileTrans, sFicLog, sFicErr, sFicRes, sFicDiff, iSoinsP);
                 //traitement particulier des rss sauvegardés pour les séjours mal classés en attente d'administratif (les 'noms' sont en rsa au lieu de rums)
                 // A DLL error that left no output file is reported by the return code below.
                 if (ll_retour == 0 || File.Exists(sFicPathSor))
